@@ -56,16 +56,15 @@ namespace QUANETIX.CompressPDF
                         int idx = doc.Pages.IndexOf(page) + 1;
 
                         // Progress in percent, e.g. page 3 of 8 gives 3*100/8 = 37; StepIt is
-                        // called once per change, so pages mapping to the same percent do not
-                        // step.
+                        // called once for every percent gained.
                         int thisStep = idx * 100 / totalPageCount;
 
                         StatusFormService.SetDescription($"正在压缩中（第{idx}页），请稍候......");
 
-                        if (thisStep > step)
+                        while (thisStep > step)
                         {
                             StatusFormService.StepIt();
-                            step = thisStep;
+                            step++;
                         }
 
                         Spire.Pdf.Utilities.PdfImageInfo[] imageInfos = imageHelper.GetImagesInfo(page);
