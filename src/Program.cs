@@ -26,11 +26,9 @@ namespace QUANETIX.CompressPDF
 
         private static void CompressedPDF(string input, string output)
         {
-            int v = 0;
-
             try
             {
-                StatusFormService.ShowStatusForm(100, "正在压缩中，请稍候......", v);
+                StatusFormService.ShowStatusForm(100, "正在压缩中，请稍候......", 0);
 
                 using (Spire.Pdf.PdfDocument doc = new Spire.Pdf.PdfDocument())
                 {
