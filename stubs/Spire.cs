@@ -62,7 +62,7 @@ namespace Spire.Pdf
             PdfDictionary xObjects = page.Resources.Elements.GetDictionary("/XObject");
             return (xObjects?.Elements.Values ?? new PdfItem[0])
                 .Select(item => (item as PdfReference)?.Value as PdfDictionary)
-                .Where(image => image?.Elements.GetName("/Subtype") == "/Image" && (image.Elements["/Filter"] as PdfName)?.Value == "/DCTDecode")
+                .Where(image => image?.Elements.GetName("/Subtype") == "/Image" && image.Elements["/Filter"]?.ToString().Trim('[', ']', ' ') == "/DCTDecode")
                 .ToList();
         }
 
